@@ -16,6 +16,7 @@ namespace qlyClients
 
         public App()
         {
+            log4net.Config.XmlConfigurator.Configure();
             this.Startup += new StartupEventHandler(App_Startup);
         }
 

@@ -207,10 +207,9 @@ namespace qlyClients
                 TimeSpan start = new TimeSpan(_currentTime.Ticks);
                 TimeSpan end = new TimeSpan(dbOperation._getSocketTime.Ticks);
                 TimeSpan subtractTime = start.Subtract(end).Duration();
-                // Minutes is only the minutes component of the gap, not TotalMinutes, so it wraps
-                // every hour: a gap of 1 hour 3 minutes yields 3. Duration() makes the gap
-                // positive even if _getSocketTime lies in the future.
-                int subtractValue = subtractTime.Minutes;
+                // The whole gap in minutes; Duration() makes the gap positive even if
+                // _getSocketTime lies in the future.
+                int subtractValue = (int)subtractTime.TotalMinutes;
                 // _autoSendTimeHour is compared against minutes here despite its name; with a
                 // value of 10, an eleven-minute silence on the socket starts an automatic upload
                 // on a new thread.
@@ -884,12 +883,11 @@ namespace qlyClients
 
                         int id = Convert.ToInt32(data.Rows[i]["id"]);
                         string s_xml = data.Rows[i]["s_xml"].ToString();
-                        // Reuses the zyt and remark fields for the current row's yt and zyt
-                        // values, overwriting what the button handler stored.
-                        zyt = data.Rows[i]["yt"].ToString();
-                        remark = data.Rows[i]["zyt"].ToString();
+                        // The row's yt and zyt stay in locals, so the remark filter is not changed.
+                        string yt = data.Rows[i]["yt"].ToString();
+                        string zyt = data.Rows[i]["zyt"].ToString();
                         //生成酒店代码
-                        if (zyt == "6" && remark == "生成酒店代码")
+                        if (yt == "6" && zyt == "生成酒店代码")
                         {
                             GetHotelCodeMothod();
                         }
