@@ -1,5 +1,6 @@
 using System;
-using System.Reflection;
+using System.Diagnostics;
+using log4net;
 using Microsoft.Win32;
 
 namespace qlyPublicLibary
@@ -17,7 +18,7 @@ namespace qlyPublicLibary
                 {
                     if (isAuto)
                     {
-                        run.SetValue("QlyClients", Assembly.GetEntryAssembly().Location);
+                        run.SetValue("QlyClients", Process.GetCurrentProcess().MainModule.FileName);
                     }
                     else
                     {
@@ -26,8 +27,9 @@ namespace qlyPublicLibary
                 }
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogManager.GetLogger("AllLog").Error(ex.Message);
                 return false;
             }
         }
