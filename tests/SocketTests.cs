@@ -16,16 +16,18 @@ namespace tests
         {
             DbOperation db = Db.Fresh();
             Db.Row(db, 1, "1", "入住", "", "<a/>", 0);
-            db.UpdateSerAndPortForQLY();
             BlockingCollection<string> raised = new BlockingCollection<string>();
             db.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
             SocketFactory factory = new SocketFactory(db);
-            int port = Convert.ToInt32(db._qlyPortSer);
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
             factory.StartServer(port);
             Assert.ThrowsAny<SocketException>(() => new SocketFactory(db).StartServer(port));
             db._getSocketTime = DateTime.MinValue;
 
-            Connection connection = factory.StartClient(IPAddress.Parse(db._qlyIpSer), port);
+            Connection connection = factory.StartClient(IPAddress.Loopback, port);
             SocketFactory.SendMessage("upload", connection);
             Assert.Equal("DataTableSend", Next(raised));
             Assert.Equal(1, db.DataTableSend.Rows.Count);
@@ -39,7 +41,7 @@ namespace tests
 
             SocketFactory.SendMessage("close", connection);
             Assert.Null(connection.Reader.ReadLine());
-            Assert.ThrowsAny<SocketException>(() => factory.StartClient(IPAddress.Parse(db._qlyIpSer), port));
+            Assert.ThrowsAny<SocketException>(() => factory.StartClient(IPAddress.Loopback, port));
         }
 
         private static string Next(BlockingCollection<string> raised)
