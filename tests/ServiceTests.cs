@@ -26,9 +26,13 @@ namespace tests
                 + "<obj name=\"booking\"><filed title=\"orderNo\">W2</filed><filed title=\"hotelCode\">H1</filed></obj>"
                 + "<obj name=\"booking\"><filed title=\"orderNo\">W9</filed><filed title=\"hotelCode\">H9</filed></obj></resData></results>");
             new Thread(() => qlyServiceStub.Program.Main(new[] { bookings, endpoint.Address.Port.ToString() })) { IsBackground = true }.Start();
-            Client = new MelrevioServiceClient(new BasicHttpBinding(), new EndpointAddress(endpoint.Address));
-            for (int i = 0; i < 50 && !Answers(); i++)
+            for (int i = 0; i < 50; i++)
             {
+                Client = new MelrevioServiceClient(new BasicHttpBinding(), new EndpointAddress(endpoint.Address));
+                if (Answers())
+                {
+                    break;
+                }
                 Thread.Sleep(100);
             }
         }

@@ -28,6 +28,7 @@ namespace tests
             db._getSocketTime = DateTime.MinValue;
 
             Connection connection = factory.StartClient(IPAddress.Loopback, port);
+            connection.Client.ReceiveTimeout = 5000;
             SocketFactory.SendMessage("upload", connection);
             Assert.Equal("DataTableSend", Next(raised));
             Assert.Equal(1, db.DataTableSend.Rows.Count);
