@@ -497,6 +497,7 @@ namespace qlyClients
             // _contentTilp records the current step so that a failed retry can report which step
             // it stopped at by appending "失败".
             _contentTilp = "";
+            _isSuccess = false;
             _contentTilp = "获取酒店电话号码";
             string HotelPhone = dbOperation.GetHotelPhone();
             //获取酒店电话
@@ -522,7 +523,7 @@ namespace qlyClients
                 dic = ResolveXml.ResoveResultXmlString(_sendHotelxmlResult);
                 _log.Info("解析返回值" +dic["result"]);
                 // The second code request is made only when the detail upload reports result "0";
-                // otherwise _isSuccess keeps its earlier value.
+                // otherwise _isSuccess stays false.
                 if (dic["result"] == "0")
                 {
                     //再次获取hotelcode
@@ -745,6 +746,8 @@ namespace qlyClients
                     {
                         case "001":
                             //调用orderSync接口获取预订信息
+                            _isHaveUpLoad = true;
+                            _isCount = 0;
                             while (_isHaveUpLoad && _isCount <= 5)
                             {
                                 string orderSyncData = qlySerivce.orderSync(dbOperation._qlyHotelCode);
@@ -840,12 +843,31 @@ namespace qlyClients
                     mark = 2;
                 }
                 // Column 0 of the selected row holds the sub-type and column 1 the remark; a null
-                // selection throws, and the catch only logs it.
+                // selection throws, and the catch logs it and stops the spinner.
                 remark = dataRowView.Row.ItemArray[1].ToString();
                 zyt = dataRowView.Row.ItemArray[0].ToString();
                 if (zyt == "生成酒店代码")
                 {
-                    _threadLoading = new Thread(GetHotelCodeMothod);
+                    // A failed service or database call is reported as the step that failed; the
+                    // spinner stops and _isSendAgain is cleared however the thread ends.
+                    _threadLoading = new Thread(() =>
+                    {
+                        try
+                        {
+                            GetHotelCodeMothod();
+                        }
+                        catch (Exception ex)
+                        {
+                            _log.Error(ex.Message);
+                            Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                LbStatus.Content = _contentTilp + "失败";
+                                LbStatus.Visibility = Visibility.Visible;
+                            }));
+                        }
+                        _isSendAgain = false;
+                        Dispatcher.BeginInvoke(new Action(() => busy.StopDecorator()));
+                    });
                     _isSendAgain = true;
                 }
                 else
@@ -857,6 +879,7 @@ namespace qlyClients
             catch (Exception ex)
             {
                 _log.Error(ex.Message);
+                busy.StopDecorator();
             }
             
         }
@@ -873,6 +896,8 @@ namespace qlyClients
             {
                 // Runs on a worker thread, so the message box is shown off the UI thread.
                 MessageBox.Show("未获取到数据！");
+                dbOperation.isRunUpload = false;
+                Dispatcher.BeginInvoke(new Action(() => busy.StopDecorator()));
             }
             else
             {
