@@ -280,6 +280,7 @@ namespace qlyClients
                 // Re-arms the booking pull loop below for every new batch; it is cleared once the
                 // order service accepts the result or after five calls.
                 _isHaveUpLoad = true;
+                getCount = 0;
                 if (dbOperation.DataTableSend == null)
                     return;
                 try
@@ -351,9 +352,7 @@ namespace qlyClients
                                         {
                                             case "001":
                                                 // Pulls bookings until the order service answers "2"
-                                                // or "0". getCount is a field that is never reset in
-                                                // the code shown, so once it reaches 5 every later
-                                                // run makes just one pass.
+                                                // or "0", at most five times a batch.
                                                 while (_isHaveUpLoad)
                                                 {
                                                     //调用预订信息
@@ -596,7 +595,10 @@ namespace qlyClients
 
 
 
-            StartHearBeat();
+            if (_isStartHearBeat == false)
+            {
+                StartHearBeat();
+            }
 
 
 
@@ -1057,7 +1059,9 @@ namespace qlyClients
                 // here.
                 Icon _icon = new System.Drawing.Icon(
                     AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "qly.ico");
+                Icon _oldIcon = notifyIcon.Icon;
                 notifyIcon.Icon = _icon;
+                _oldIcon?.Dispose();
                 notifyIcon.Visible = true;
                 // The handler is added again on every minimize, so after n minimizes a double
                 // click runs it n times.
