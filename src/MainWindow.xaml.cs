@@ -495,7 +495,6 @@ namespace qlyClients
         {
             // _contentTilp records the current step so that a failed retry can report which step
             // it stopped at by appending "失败".
-            _contentTilp = "";
             _isSuccess = false;
             _contentTilp = "获取酒店电话号码";
             string HotelPhone = dbOperation.GetHotelPhone();
@@ -920,8 +919,7 @@ namespace qlyClients
                         }
                         else
                         {
-                            string result = "";
-                            result = qlySerivce.upload(s_xml);
+                            string result = qlySerivce.upload(s_xml);
                             dic = ResolveXml.ResoveResultXmlString(result);
                             if (dic["result"] == "0")
                             {
