@@ -9,7 +9,7 @@ namespace tests
 {
     public class DbOperationTests
     {
-        //Job 2: MainWindow() on the server PC.
+        //Start-up as MainWindow() runs it on the server PC.
         [Fact]
         public void StartUpKeepsExistingTablesReadsTheHotelAndMakesThisPcTheServer()
         {
@@ -36,7 +36,7 @@ namespace tests
             Assert.Equal("r1", pending.Rows[0][1]);
         }
 
-        //Job 3: the probe fails once the server drops the connection; the watchdog reconnects.
+        //The probe fails once the server drops the connection; the watchdog reconnects.
         [Fact]
         public void WatchdogReconnectsAfterTheConnectionDrops()
         {
@@ -58,7 +58,7 @@ namespace tests
             Assert.Equal(0, db.DataTableSend.Rows.Count);
         }
 
-        //Job 10: the three lists.
+        //The three lists: pending, failed and sent.
         [Fact]
         public void ListsHoldTheRowsOfTheirFlag()
         {
@@ -72,7 +72,7 @@ namespace tests
             Assert.Equal("失败", db.GetAllXmla().Rows.Cast<DataRow>().Single()[0]);
         }
 
-        //Job 11: every row of the list, or only those of one remark; null when the query fails.
+        //Resend: every row of the list, or only those of one remark; null when the query fails.
         [Fact]
         public void SendAgainTakesTheRowsOfOneMarkAndRemark()
         {
@@ -87,7 +87,7 @@ namespace tests
             Assert.Null(db.SendAgain("", 2));
         }
 
-        //Job 6 without a hotel row, and the hotel code stored.
+        //Hotel registration without a hotel row, and the hotel code stored.
         [Fact]
         public void HotelCodeIsStoredAndItsRequestRowsDeleted()
         {
@@ -103,7 +103,7 @@ namespace tests
             Assert.Equal("入住", db.GetAllXml().Rows.Cast<DataRow>().Single()[0]);
         }
 
-        //Job 5: a booking already stored is updated and offered again, a new one inserted.
+        //A booking already stored is updated and offered again, a new one inserted.
         [Fact]
         public void BookSyncUpdatesOrInsertsEachBooking()
         {

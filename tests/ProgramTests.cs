@@ -12,7 +12,7 @@ namespace tests
 {
     public class ProgramTests
     {
-        //Job 12: the program registered to start with Windows, and taken off again.
+        //The program registered to start with Windows, and taken off again.
         [Fact]
         public void AutoRunAddsAndRemovesTheRunValue()
         {
@@ -28,7 +28,7 @@ namespace tests
             }
         }
 
-        //Job 13: the tray icon, loaded as MainWindow loads it.
+        //The tray icon, loaded as MainWindow loads it.
         [Fact]
         public void TrayIconLoadsFromTheProgramFolder()
         {
@@ -36,7 +36,7 @@ namespace tests
             Assert.Equal(16, icon.Width);
         }
 
-        //Job 15: one line at each level through the logger AllLog configured from the config file.
+        //One line at each level through the logger AllLog configured from the config file.
         [Fact]
         public void TestLogWritesEachLevel()
         {

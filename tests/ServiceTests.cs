@@ -10,7 +10,7 @@ using Xunit;
 
 namespace tests
 {
-    //The jobs that reach the QLY web service, against stubs/qlyServiceStub.
+    //What reaches the QLY web service, against stubs/qlyServiceStub.
     public class ServiceTests
     {
         private static readonly MelrevioServiceClient Client;
@@ -49,7 +49,7 @@ namespace tests
             }
         }
 
-        //Job 4: the waiting rows are raised and each row's XML uploaded; a task 001 comes back.
+        //The waiting rows are raised and each row's XML uploaded; a task 001 comes back.
         [Fact]
         public void UploadOfPendingRows()
         {
@@ -72,7 +72,7 @@ namespace tests
             Assert.NotEqual("", rejected["resMessage"]);
         }
 
-        //Job 5: the hotel's bookings stored in t_xml_down and confirmed back.
+        //The hotel's bookings stored in t_xml_down and confirmed back.
         [Fact]
         public void BookingsArePulledStoredAndConfirmed()
         {
@@ -86,7 +86,7 @@ namespace tests
             Assert.Equal("2", Client.updateOrderState("H1", db.UpLoadOrderResult()));
         }
 
-        //Job 6: an unknown phone, the hotel's details uploaded, then its new code stored.
+        //An unknown phone, the hotel's details uploaded, then its new code stored.
         [Fact]
         public void HotelIsRegisteredAndItsCodeStored()
         {
@@ -101,7 +101,7 @@ namespace tests
             Assert.Equal(code, db.GetHotelCode());
         }
 
-        //Jobs 7 and 8: re-initialisation and the heartbeat reach the service.
+        //Re-initialisation and the heartbeat reach the service.
         [Fact]
         public void InitAndHeartbeatReachTheService()
         {

@@ -10,7 +10,7 @@ namespace tests
 {
     public class SocketTests
     {
-        //Jobs 9 and 12: the workstations' notifications, then another PC telling this server to stop.
+        //The workstations' notifications, then another PC telling this server to stop.
         [Fact]
         public void ServerTakesEachMessageAndStopsOnClose()
         {
